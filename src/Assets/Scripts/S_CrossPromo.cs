@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class S_CrossPromo : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
