@@ -9,7 +9,6 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using UnityEngine.UI;
 using GoogleMobileAds.Api;
-using LitJson;
 
 
 public class DataManager : MonoBehaviour {
@@ -83,6 +82,8 @@ public class DataManager : MonoBehaviour {
             {
                 season = Season.Halloween;
             }
+            if (overrideSeason)
+                season = debugSeason;
         }
         else
         {

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.Rendering;
 using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
-using UnityEngine.Networking;
 
 public class S_GUIManager : MonoBehaviour {
 

@@ -1,0 +1,14 @@
+public enum AnimalSpirit
+{
+    Fox,
+    Bear,
+    Snake,
+    Turtle,
+    Eagle,
+    Wolf,
+    Dragon,
+    Boar,
+    Bull,
+    Deer,
+    Horse
+}

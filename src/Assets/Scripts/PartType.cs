@@ -1,0 +1,7 @@
+public enum PartType
+{
+    Bottom,
+    Blade,
+    Top,
+    Animal
+}

@@ -1,0 +1,7 @@
+public enum Season
+{
+    None,
+    WinterSeason,
+    Halloween,
+    Offseason = None
+}
