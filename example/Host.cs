@@ -153,11 +153,11 @@ public static class Host
             Image image = child.GetComponent<Image>();
             if (button != null)
             {
-                Text label = child.childCount > 0 ? child.GetChild(0).GetComponent<Text>() : null;
-                screen.Append("  [").Append(child.name);
+                Text label = child.childCount > 0 && child.GetChild(0).gameObject.activeSelf ? child.GetChild(0).GetComponent<Text>() : null;
+                screen.Append("  [").Append(child.name).Append(button.interactable ? "]" : "] (disabled)");
                 if (label != null && label.text != child.name)
-                    screen.Append(": ").Append(label.text);
-                screen.Append(button.interactable ? "]" : "] (disabled)").Append('\n');
+                    screen.Append(' ').Append(label.text);
+                screen.Append('\n');
                 continue;
             }
             if (bar != null)

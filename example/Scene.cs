@@ -123,9 +123,9 @@ public static class Scene
         gui.endScreenCanvas = Canvas("End screen");
         gui.endScreenText1 = Label("Survived", gui.endScreenCanvas, "");
         gui.endScreenText2 = Label("High score", gui.endScreenCanvas, "");
-        GameObject xp = New("XP", gui.endScreenCanvas);
+        GameObject xp = New("XP counter", gui.endScreenCanvas);
         game.xpBar = xp.AddComponent<S_XPBar>();
-        game.xpBar.bar = Bar("XP bar", xp);
+        game.xpBar.bar = Bar("XP", xp);
         game.xpBar.levelText = Label("Level", xp, "");
         game.xpBar.xpText = Label("XP gained", xp, "");
         game.xpBar.lootboxesText = Label("Lootboxes earned", xp, "");
@@ -253,6 +253,7 @@ public static class Scene
         gui.lootboxDescription = Label("Description", gui.lootboxTop2.gameObject, "");
         gui.lootboxBottom = Fader(New("Buttons", canvas), false);
         gui.lootboxButtonOpen = Button("Open", gui.lootboxBottom.gameObject, gui.OpenLootbox);
+        gui.lootboxButtonOpen.gameObject.SetActive(false);
         gui.lootboxBottomOpenAnother = Button("Open another", gui.lootboxBottom.gameObject, gui.OpenLootbox).gameObject;
         gui.lootboxBottomDone = Button("Done", gui.lootboxBottom.gameObject, gui.CloseLootbox).gameObject;
         gui.lootboxWatchVideoAd = Fader(Button("Watch video", canvas, gui.WatchVideoAd).gameObject, false);

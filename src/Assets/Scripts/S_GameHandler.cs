@@ -97,6 +97,7 @@ public class S_GameHandler : MonoBehaviour
         enemies.Clear();
 
         Destroy(player.gameObject);
+        S_PlayerController._instance = null;
         player = null;
         ingame = false;
         foreach (GameObject item in GameObject.FindGameObjectsWithTag("SFX"))
