@@ -118,16 +118,17 @@ public static class Host
         }
     }
 
-    // What is on the screen: the canvases shown with their texts, bars and buttons, then the blade and the enemies
+    // What is on the screen: the canvases that show something, with their texts, bars and buttons, then the blade and the enemies
     public static string Show()
     {
         StringBuilder screen = new StringBuilder();
         foreach (GameObject canvas in Scene.Canvases)
         {
-            if (!canvas.activeInHierarchy)
-                continue;
-            screen.Append("== ").Append(canvas.name).Append('\n');
-            Describe(canvas.transform, screen);
+            StringBuilder shown = new StringBuilder();
+            if (canvas.activeInHierarchy)
+                Describe(canvas.transform, shown);
+            if (shown.Length > 0)
+                screen.Append("== ").Append(canvas.name).Append('\n').Append(shown);
         }
         S_PlayerController player = S_GameHandler.instance ? S_GameHandler.instance.player : null;
         if (player != null)
