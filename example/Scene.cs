@@ -88,6 +88,7 @@ public static class Scene
         Button("Settings", gui.mainMenuCanvas, gui.DisplaySettings);
         Button("Leaderboards", gui.mainMenuCanvas, gui.ShowLeaderboards);
         Button("Achievements", gui.mainMenuCanvas, gui.ShowAchievements);
+        Button("Delete saved games", gui.mainMenuCanvas, gui.DeleteSavedGames);
 
         gui.ingameCanvas = Canvas("Ingame");
         game.scoreText = Label("Score", gui.ingameCanvas, "Score: 0");
@@ -143,7 +144,6 @@ public static class Scene
         Button("Use old controls", gui.settingsCanvas, gui.ToggleLegacyControls);
         Button("Privacy settings", gui.settingsCanvas, gui.ShowPrivacySettings);
         Button("Restart progress", gui.settingsCanvas, gui.RestartProgressButton);
-        Button("Delete saved games", gui.settingsCanvas, gui.DeleteSavedGames);
         Button("Back", gui.settingsCanvas, gui.HideDisplaySettings);
 
         gui.restartCanvas = Canvas("Restart");

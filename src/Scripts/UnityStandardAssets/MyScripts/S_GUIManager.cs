@@ -304,6 +304,7 @@ public class S_GUIManager : MonoBehaviour {
     public void GPGAlertOk()
     {
         HideGPGAlert();
+        ShowMainMenu();
     }
 
     public void ShowMainMenu() {
