@@ -304,6 +304,7 @@ public static class Scene
             car.tag = "Enemy";
             car.layer = EnemyLayer;
             Body(car, 1, 1);
+            car.GetComponent<Rigidbody>().angularDrag = 5;
             car.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1, 2.5f);
             S_EnemyScriptCar driver = car.AddComponent<S_EnemyScriptCar>();
             driver.maxSpeed = 35 + 5 * i;

@@ -525,7 +525,7 @@ public class S_GameHandler : MonoBehaviour
 
                 Vector3 offset = new Vector3(j * 100, 0, 200);
                 worldSegments[j][2] = ActivateTerrainIndex(
-                    UnityEngine.Random.Range(0, S_PrefabManager.instance.TerrainSegments.Length), new Vector3(playerx * 100, 0, playery * 100) + offset,
+                    UnityEngine.Random.Range(0, S_PrefabManager.instance.TerrainSegments.Length), new Vector3((playerx - deltax) * 100, 0, playery * 100) + offset,
                     Quaternion.Euler(new Vector3(0, 90 * UnityEngine.Random.Range(0, 4), 0)));
             }
         }
@@ -541,7 +541,7 @@ public class S_GameHandler : MonoBehaviour
 
                 Vector3 offset = new Vector3(j * 100, 0, 0);
                 worldSegments[j][0] = ActivateTerrainIndex(
-                    UnityEngine.Random.Range(0, S_PrefabManager.instance.TerrainSegments.Length), new Vector3(playerx * 100, 0, playery * 100) + offset,
+                    UnityEngine.Random.Range(0, S_PrefabManager.instance.TerrainSegments.Length), new Vector3((playerx - deltax) * 100, 0, playery * 100) + offset,
                     Quaternion.Euler(new Vector3(0, 90 * UnityEngine.Random.Range(0, 4), 0)));
             }
         }

@@ -98,7 +98,7 @@ public class S_PlayerController : MonoBehaviour
 			this.rig.useGravity = false;
 			this.rig.isKinematic = true;
 		}
-		if (S_GameHandler.instance.IsArena)
+		if (S_GameHandler.instance.IsArena && !this.isBot)
 		{
 			base.StartCoroutine(this.PlayerTick());
 		}
