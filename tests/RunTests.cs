@@ -240,6 +240,13 @@ public class RunTests : GameTest
         Assert.Contains("XP bar: " + (xp / 40f).ToString("F2"), Screen);
         Assert.DoesNotContain("Watch video", Screen);
         Assert.Equal(xp, Saved().XP);
+        // Settings and Back show the end screen as it was, counting, reporting and saving nothing more
+        int deadEvents = Analytics.events.Count(e => e.name == "player_dead");
+        Play("click Settings", "wait 1", "click Back", "wait 1");
+        Assert.Contains("== End screen", Screen);
+        Assert.Contains("New high score!", Screen);
+        Assert.Equal(1, Saved().NumberOfDeaths);
+        Assert.Equal(deadEvents, Analytics.events.Count(e => e.name == "player_dead"));
         Play("click Play again", "wait 3.2");
         Crash(); Crash(); Crash();
         Assert.Contains("High score: " + score.ToString("F2") + " seconds", Screen);
@@ -318,6 +325,19 @@ public class RunTests : GameTest
         Play("wait 0.5");
         Assert.False(bot.Alive);
         Assert.DoesNotContain(bot, S_GameHandler.instance.allPlayers);
+        Assert.Equal(0, bar.sizeDelta.x);
+        Assert.DoesNotContain(bot.BotName, Screen);
+        Assert.Contains("Enemies: 4", Screen);
+
+        // Play again: the bar of the bot that died follows and leaves with its new bot
+        Blade.Damage(100);
+        Play("wait 2", "click Play again", "wait 2");
+        bot = S_GameHandler.instance.allPlayers[1];
+        bot.Damage(2.5f);
+        Play("wait 0.1");
+        Assert.InRange(bar.sizeDelta.x, 100 * bot.GetHPRatio() - 0.1f, 100 * bot.GetHPRatio() + 0.1f);
+        bot.Damage(100);
+        Play("wait 0.5");
         Assert.Equal(0, bar.sizeDelta.x);
         Assert.DoesNotContain(bot.BotName, Screen);
         Assert.Contains("Enemies: 4", Screen);

@@ -11,18 +11,18 @@ public class S_EnemyHPBar : MonoBehaviour
 
     void Start()
     {
-
+        startDeltaX = maskRT.sizeDelta.x;
     }
 
     public void Setup(string name, float showDelay, S_PlayerController target)
     {
         fio = GetComponent<S_GUIFadeInOut>();
         maskRT = transform.GetChild(0).GetComponent<RectTransform>();
-        startDeltaX = maskRT.sizeDelta.x;
         nameText = transform.GetChild(1).GetComponent<Text>();
         nameText.text = name;
         fio.FadeInWithDelay(showDelay);
         this.target = target;
+        enabled = true;
     }
 
     void Update()

@@ -545,7 +545,7 @@ public class S_GUIManager : MonoBehaviour {
         if (S_GameHandler.instance.player.Alive)
             ShowMainMenu();
         else
-            ShowEndScreenCanvas();
+            endScreenCanvas.GetComponent<S_GUIFadeInOut>().FadeIn();
     }
 
     public void UpdateSettingsCanvas() {
