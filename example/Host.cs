@@ -84,8 +84,10 @@ public static class Host
     {
         int index = 1;
         int hash = name.LastIndexOf(" #");
-        if (hash > 0 && int.TryParse(name.Substring(hash + 2), out index))
+        if (hash > 0 && int.TryParse(name.Substring(hash + 2), out index) && index > 0)
             name = name.Substring(0, hash);
+        else
+            index = 1;
         List<Button> shown = new List<Button>();
         foreach (GameObject canvas in Scene.Canvases)
             if (canvas.activeInHierarchy)

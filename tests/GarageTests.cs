@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -126,6 +127,20 @@ public class GarageTests : GameTest
         Assert.Contains("Recharge bar: 0.92", Screen);
         Play("click Animal");
         Assert.Contains("healing 3.60% HP each; after a dash every 0.83 seconds.", Screen);
+
+        // A locale with a decimal comma reads the boar's 2.5 seconds as 2.5
+        DataManager.player.AnimalUpgrades[7] = true;
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Play("click Previous");
+            Assert.Contains("A hit makes the dash ready 2,08 seconds sooner; dashing into a car then heals 24,00% HP.", Screen);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -246,6 +261,8 @@ public class GarageTests : GameTest
         Assert.Equal(0.631f, HP, 3);
 
         Run(AnimalSpirit.Eagle, "click Settings", "click Use old controls", "click Back");
+        Play("wait 3");
+        Assert.InRange(Blade.Rig.velocity.magnitude, 24.5f, 25); // the eagle's top speed bonus: 22.9 m/s without it
         Crash();
         Play("key A 5");
         Assert.True(Fire);
@@ -273,7 +290,7 @@ public class GarageTests : GameTest
         Assert.True(S_GUIManager.instance.dashCooldownImage.fillAmount - cooldown > 0.4f);
         Play("wait 3", "click Dash");
         Crash();
-        Assert.Equal(0.839f, HP, 3);
+        Assert.Equal(0.885f, HP, 3); // with the boar's max HP bonus
         Assert.False(Fire);
 
         Run(AnimalSpirit.Bull);

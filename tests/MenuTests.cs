@@ -78,6 +78,8 @@ public class MenuTests : GameTest
         Assert.Contains("== Policy", Screen);
         Assert.Contains("[Play] (disabled)", Screen);
         Assert.True(Logged("The button Play is disabled"));
+        Play("click Play #0");
+        Assert.True(Logged("No button named Play #0 is on the screen"));
         Play("click I accept the policy");
         Assert.DoesNotContain("(disabled)", Screen);
         Play("click Play", "wait 0.5");

@@ -290,6 +290,11 @@ public class RunTests : GameTest
         Play("wait 1");
         Assert.Contains("DRIVE!", Screen);
         Assert.All(players, p => Assert.DoesNotContain(spawns, s => (s - p.transform.position).magnitude < 1));
+
+        // A double tap dashes the blade alone
+        AudioSource dash = S_GUIManager.instance.audioEffects.transform.GetChild(3).GetChild(6).GetComponent<AudioSource>();
+        Play("touch 360 300 0.05", "touch 360 300 0.05");
+        Assert.Equal(1, dash.playCount);
     }
 
     [Fact]
@@ -332,6 +337,7 @@ public class RunTests : GameTest
         // Play again: the bar of the bot that died follows and leaves with its new bot
         Blade.Damage(100);
         Play("wait 2", "click Play again", "wait 2");
+        Assert.Equal(6, Engine.Roots.Count(g => g.GetComponent<S_PlayerController>() != null));
         bot = S_GameHandler.instance.allPlayers[1];
         bot.Damage(2.5f);
         Play("wait 0.1");

@@ -182,6 +182,7 @@ public class S_GameHandler : MonoBehaviour
                 allBots[i - 1].WaitForBattle();
                 allBots[i - 1].BotName = botNames[i - 1];
                 allPlayers.Add(allBots[i - 1]);
+                enemies.Add(cp);
             }
             S_GUIManager.instance.SetupEnemyBars(allBots);
             for (int i = 0; i < 5; i++)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Analytics;
@@ -359,7 +360,7 @@ public class S_PlayerController : MonoBehaviour
 			{
 				S_GUIManager.instance.UpdateIngameEPBar(0f);
 			}
-			this.bearIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 1).GetComponent<S_ItemStats>().shortItemDescription) / 100f;
+			this.bearIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 1).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
 			return;
 		}
 		if (this.spirit == AnimalSpirit.Snake)
@@ -407,7 +408,8 @@ public class S_PlayerController : MonoBehaviour
 				this.stats.topSpeed *= 1.05f * this.stats.rechargeRate;
 				this.stats.steering *= 1.05f * this.stats.rechargeRate;
 				this.eagleParticleMain = particleSystem.main;
-				this.eagleIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 4).GetComponent<S_ItemStats>().shortItemDescription) / 100f;
+				this.eagleIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 4).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
+				this.RefreshEquippedItems();
 				return;
 			}
 			if (this.spirit == AnimalSpirit.Wolf)
@@ -436,7 +438,7 @@ public class S_PlayerController : MonoBehaviour
 					this.tr = this.dragonEffectsHolder.GetChild(0).GetComponent<TrailRenderer>();
 					this.ps = this.dragonEffectsHolder.GetChild(1).GetComponent<ParticleSystem>();
 					this.tr.time = this.rechargeRate;
-					this.dragonIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 6).GetComponent<S_ItemStats>().shortItemDescription) / 100f;
+					this.dragonIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 6).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
 					return;
 				}
 				if (this.spirit == AnimalSpirit.Boar)
@@ -445,6 +447,7 @@ public class S_PlayerController : MonoBehaviour
 					this.tr = this.boarEffectsHolder.GetChild(0).GetComponent<TrailRenderer>();
 					this.stats.hitPoints *= 1.15f * this.stats.rechargeRate;
 					this.boarGhostAddition.gameObject.SetActive(true);
+					this.RefreshEquippedItems();
 					return;
 				}
 				if (this.spirit == AnimalSpirit.Bull)
@@ -460,14 +463,14 @@ public class S_PlayerController : MonoBehaviour
 					{
 						S_GUIManager.instance.UpdateIngameEPBar(0f);
 					}
-					this.bullIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 8).GetComponent<S_ItemStats>().shortItemDescription) / 100f;
+					this.bullIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 8).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
 					return;
 				}
 				if (this.spirit == AnimalSpirit.Deer)
 				{
 					this.deerEffectsHolder.gameObject.SetActive(true);
 					this.tr = this.deerEffectsHolder.GetChild(0).GetComponent<TrailRenderer>();
-					this.deerIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 9).GetComponent<S_ItemStats>().shortItemDescription) / 100f;
+					this.deerIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 9).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
 					this.dashCooldown += 2f;
 					if (this.mainPlayer)
 					{
@@ -481,8 +484,8 @@ public class S_PlayerController : MonoBehaviour
 				{
 					this.horseEffect.gameObject.SetActive(true);
 					this.tr = this.horseEffect.transform.GetChild(0).GetComponent<TrailRenderer>();
-					this.horseIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 10).GetComponent<S_ItemStats>().shortItemDescription) / 100f;
-					this.horseDashedCD = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 10).GetComponent<S_ItemStats>().shortItemDescription2);
+					this.horseIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 10).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
+					this.horseDashedCD = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 10).GetComponent<S_ItemStats>().shortItemDescription2, CultureInfo.InvariantCulture);
 				}
 			}
 		}
@@ -1087,14 +1090,14 @@ public class S_PlayerController : MonoBehaviour
 				if (this.velocityNullTimer > this.velocityTimeTreshold)
 				{
 					this.velocityNullTimer = 0f;
-					this.rig.AddForce((base.transform.forward + (float)UnityEngine.Random.Range(-1, 1) * base.transform.right) * -1000f);
+					this.rig.AddForce((base.transform.forward + (float)UnityEngine.Random.Range(-1, 2) * base.transform.right) * -1000f);
 				}
 			}
 			else
 			{
 				this.velocityNullTimer = 0f;
 			}
-			if (Input.GetMouseButtonDown(0))
+			if (Input.GetMouseButtonDown(0) && !this.isBot)
 			{
 				if (this.doubleTapCooldown <= 0f)
 				{

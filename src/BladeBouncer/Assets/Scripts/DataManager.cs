@@ -199,6 +199,7 @@ public class DataManager : MonoBehaviour {
     public void OnRewardedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
         print("video failed to load");
+        StartCoroutine(DelayedVideoRequest());
     }
 
     public void OnRewardedVideoOpening(object sender, EventArgs args)
@@ -214,6 +215,7 @@ public class DataManager : MonoBehaviour {
     public void OnRewardedVideoClosed(object sender, EventArgs args)
     {
         print("video closed");
+        StartCoroutine(DelayedVideoRequest());
     }
 
     public void OnRewardedVideoComplete(object sender, Reward args)
@@ -245,7 +247,10 @@ public class DataManager : MonoBehaviour {
     public bool ShowRewardedVideo()
     {
         if (rewardBasedVideo.IsLoaded())
+        {
             rewardBasedVideo.Show();
+            return true;
+        }
         return false;
     }
 
@@ -497,13 +502,13 @@ public class DataManager : MonoBehaviour {
         }
     }
 
-    private void OnFocusChanged(bool focus)
+    private void OnApplicationFocus(bool focus)
     {
         if (!focus)
         {
             Time.timeScale = 0;
         }
-        else
+        else if (!S_GUIManager.instance.pauseCanvas.activeSelf)
         { 
             Time.timeScale = 1;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SocialPlatforms;
@@ -1078,7 +1079,7 @@ public class S_GUIManager : MonoBehaviour {
         if (type != PartType.Animal)
             itemDescription.text = stats.itemDescription;
         else {
-            float value = float.Parse(stats.shortItemDescription);
+            float value = float.Parse(stats.shortItemDescription, CultureInfo.InvariantCulture);
             if (stats.valueIncreasedByRecharge) {
                 value *= garagedBlade.stats.rechargeRate;
             } else {
@@ -1087,7 +1088,7 @@ public class S_GUIManager : MonoBehaviour {
 
             if(stats.itemDescription.IndexOf("{0}") != -1) {
                 if(stats.itemDescription.IndexOf("{1}") != -1) {
-                    float value2 = float.Parse(stats.shortItemDescription2);
+                    float value2 = float.Parse(stats.shortItemDescription2, CultureInfo.InvariantCulture);
                     if (stats.value2IncreasedByRecharge) {
                         value2 *= garagedBlade.stats.rechargeRate;
                     } else {
