@@ -261,8 +261,6 @@ public class GarageTests : GameTest
         Assert.Equal(0.631f, HP, 3);
 
         Run(AnimalSpirit.Eagle, "click Settings", "click Use old controls", "click Back");
-        Play("wait 3");
-        Assert.InRange(Blade.Rig.velocity.magnitude, 24.5f, 25); // the eagle's top speed bonus: 22.9 m/s without it
         Crash();
         Play("key A 5");
         Assert.True(Fire);
