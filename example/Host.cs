@@ -82,7 +82,7 @@ public static class Host
 
     static void Click(string name)
     {
-        int index = 1;
+        int index;
         int hash = name.LastIndexOf(" #");
         if (hash > 0 && int.TryParse(name.Substring(hash + 2), out index) && index > 0)
             name = name.Substring(0, hash);

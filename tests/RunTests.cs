@@ -12,6 +12,8 @@ public class RunTests : GameTest
     static List<S_EnemyScriptCar> Cars() =>
         GameObject.FindGameObjectsWithTag("Enemy").Select(c => c.GetComponent<S_EnemyScriptCar>()).Where(c => c.Alive).ToList();
 
+    static AudioSource DashSound => S_GUIManager.instance.audioEffects.transform.GetChild(3).GetChild(6).GetComponent<AudioSource>();
+
     static float Distance(Component a, Component b) => (a.transform.position - b.transform.position).magnitude;
 
     PlayerData Saved()
@@ -155,7 +157,7 @@ public class RunTests : GameTest
     {
         LaunchToMenu();
         Play("click Play", "wait 1");
-        AudioSource sound = S_GUIManager.instance.audioEffects.transform.GetChild(3).GetChild(6).GetComponent<AudioSource>();
+        AudioSource sound = DashSound;
         float speed = Blade.Rig.velocity.magnitude;
         Play("key W 0.05");
         Assert.True(Blade.Rig.velocity.magnitude > speed + 30);
@@ -292,7 +294,7 @@ public class RunTests : GameTest
         Assert.All(players, p => Assert.DoesNotContain(spawns, s => (s - p.transform.position).magnitude < 1));
 
         // A double tap dashes the blade alone
-        AudioSource dash = S_GUIManager.instance.audioEffects.transform.GetChild(3).GetChild(6).GetComponent<AudioSource>();
+        AudioSource dash = DashSound;
         Play("touch 360 300 0.05", "touch 360 300 0.05");
         Assert.Equal(1, dash.playCount);
     }
@@ -301,7 +303,7 @@ public class RunTests : GameTest
     public void Arena_BotsChaseTheOthersAndDash()
     {
         Returning(arena: true);
-        AudioSource dash = S_GUIManager.instance.audioEffects.transform.GetChild(3).GetChild(6).GetComponent<AudioSource>();
+        AudioSource dash = DashSound;
         Play("wait 1.2");
         List<S_PlayerController> players = S_GameHandler.instance.allPlayers.ToList();
         Dictionary<S_PlayerController, float> nearest = players.ToDictionary(p => p, p => float.MaxValue);

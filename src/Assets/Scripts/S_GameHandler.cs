@@ -590,6 +590,11 @@ public class S_GameHandler : MonoBehaviour
         set { ingame = value; }
     }
 
+    public bool Paused
+    {
+        get { return pause; }
+    }
+
     public float Score
     {
         get { return score; }

@@ -508,7 +508,7 @@ public class DataManager : MonoBehaviour {
         {
             Time.timeScale = 0;
         }
-        else if (!S_GUIManager.instance.pauseCanvas.activeSelf)
+        else if (!S_GameHandler.instance.Paused)
         { 
             Time.timeScale = 1;
         }
