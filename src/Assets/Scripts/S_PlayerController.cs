@@ -59,7 +59,7 @@ public class S_PlayerController : MonoBehaviour
 	private void Start()
 	{
 		this.UpdateLegacyControls();
-		this.desiredMovePosition = base.transform.position;
+		this.desiredMovePosition = transform.position;
 		this.TurnDashParticles(false);
 		if (this.mainPlayer)
 		{
@@ -67,7 +67,7 @@ public class S_PlayerController : MonoBehaviour
 			S_GUIManager.instance.DashReady();
 		}
 		this.alive = true;
-		this.rig = base.GetComponent<Rigidbody>();
+		this.rig = GetComponent<Rigidbody>();
 		if (!DataManager.player.CrashedForFirstTime)
 		{
 			this.tutorial = true;
@@ -84,7 +84,7 @@ public class S_PlayerController : MonoBehaviour
 			}
 			else
 			{
-				MonoBehaviour.print("randomized");
+				print("randomized");
 				this.SetupRandomParts();
 				this.RefreshEquippedItems();
 			}
@@ -101,7 +101,7 @@ public class S_PlayerController : MonoBehaviour
 		}
 		if (S_GameHandler.instance.IsArena && !this.isBot)
 		{
-			base.StartCoroutine(this.PlayerTick());
+			StartCoroutine(this.PlayerTick());
 		}
 	}
 
@@ -117,7 +117,7 @@ public class S_PlayerController : MonoBehaviour
 			}
 		}
 		this.overrideTargetWithPlayerTicks = UnityEngine.Random.Range(-100, -50);
-		base.StartCoroutine(this.AITick());
+		StartCoroutine(this.AITick());
 	}
 
 	private IEnumerator PlayerTick()
@@ -125,10 +125,9 @@ public class S_PlayerController : MonoBehaviour
 		yield return new WaitForSeconds(0.25f);
 		if (this.alive)
 		{
-			NavMesh.CalculatePath(base.transform.position, this.desiredMovePosition, -1, this.desiredPath);
-			base.StartCoroutine(this.PlayerTick());
+			NavMesh.CalculatePath(transform.position, this.desiredMovePosition, -1, this.desiredPath);
+			StartCoroutine(this.PlayerTick());
 		}
-		yield break;
 	}
 
 	private IEnumerator AITick()
@@ -139,16 +138,15 @@ public class S_PlayerController : MonoBehaviour
 			this.botTarget = this.GetNearestEnemy();
 			if (this.botTarget != null)
 			{
-				NavMesh.CalculatePath(base.transform.position, this.botTarget.transform.position, -1, this.desiredPath);
-				Vector3 vector = this.botTarget.transform.position - base.transform.position;
-				if (vector.magnitude < 13f && Vector3.Angle(vector.normalized, base.transform.forward) < 5f)
+				NavMesh.CalculatePath(transform.position, this.botTarget.transform.position, -1, this.desiredPath);
+				Vector3 toTarget = this.botTarget.transform.position - transform.position;
+				if (toTarget.magnitude < 13f && Vector3.Angle(toTarget.normalized, transform.forward) < 5f)
 				{
 					this.Dash();
 				}
 			}
-			base.StartCoroutine(this.AITick());
+			StartCoroutine(this.AITick());
 		}
-		yield break;
 	}
 
 	private S_PlayerController GetNearestEnemy()
@@ -157,15 +155,15 @@ public class S_PlayerController : MonoBehaviour
 		if (this.overrideTargetWithPlayerTicks < 0)
 		{
 			int count = this.enemies.Count;
-			float num = float.PositiveInfinity;
+			float nearestSqrDistance = float.PositiveInfinity;
 			for (int i = 0; i < count; i++)
 			{
 				if (this.enemies[i].Alive)
 				{
-					float sqrMagnitude = (this.enemies[i].transform.position - base.transform.position).sqrMagnitude;
-					if (sqrMagnitude < num)
+					float sqrDistance = (this.enemies[i].transform.position - transform.position).sqrMagnitude;
+					if (sqrDistance < nearestSqrDistance)
 					{
-						num = sqrMagnitude;
+						nearestSqrDistance = sqrDistance;
 						result = this.enemies[i];
 					}
 				}
@@ -185,7 +183,7 @@ public class S_PlayerController : MonoBehaviour
 
 	public void RefreshEquippedItems()
 	{
-		if (!(base.gameObject == null) && !(base.transform == null))
+		if (gameObject != null && transform != null)
 		{
 			for (int i = 0; i < this.bottomsRoot.childCount; i++)
 			{
@@ -225,13 +223,13 @@ public class S_PlayerController : MonoBehaviour
 			{
 				if (this.equippedItems[3] == i)
 				{
-					Material[] array = new Material[this.animalsItem.sharedMaterials.Length];
-					for (int j = 0; j < array.Length; j++)
+					Material[] materials = new Material[this.animalsItem.sharedMaterials.Length];
+					for (int j = 0; j < materials.Length; j++)
 					{
-						array[j] = this.animalsItem.sharedMaterials[j];
+						materials[j] = this.animalsItem.sharedMaterials[j];
 					}
-					array[1] = S_PrefabManager.instance.animalMats[i];
-					this.animalsItem.sharedMaterials = array;
+					materials[1] = S_PrefabManager.instance.animalMats[i];
+					this.animalsItem.sharedMaterials = materials;
 					this.spirit = (AnimalSpirit)i;
 				}
 			}
@@ -316,9 +314,9 @@ public class S_PlayerController : MonoBehaviour
 
 	private void AddMaxHP(float amount)
 	{
-		float num = Mathf.Clamp01(this.hitPoints / this.maxHitPoints);
+		float hpRatio = Mathf.Clamp01(this.hitPoints / this.maxHitPoints);
 		this.maxHitPoints += amount;
-		this.hitPoints = this.maxHitPoints * num;
+		this.hitPoints = this.maxHitPoints * hpRatio;
 	}
 
 	private void RestoreHP(float amount)
@@ -353,8 +351,8 @@ public class S_PlayerController : MonoBehaviour
 			this.tr = this.bearEffectsHolder.GetChild(0).GetComponent<TrailRenderer>();
 			this.ps = this.bearEffectsHolder.GetChild(1).GetComponent<ParticleSystem>();
 			this.tr.time = 0f;
-			ParticleSystem.EmissionModule emission2 = this.ps.emission;
-			emission2.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+			ParticleSystem.EmissionModule emission = this.ps.emission;
+			emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
 			this.bearEffectsHolder.GetChild(2).localScale = Vector3.zero;
 			if (this.mainPlayer)
 			{
@@ -365,8 +363,8 @@ public class S_PlayerController : MonoBehaviour
 		}
 		if (this.spirit == AnimalSpirit.Snake)
 		{
-			this.snakeReadySystem = UnityEngine.Object.Instantiate<GameObject>(S_PrefabManager.instance.snakeReadyPrefab, base.transform.position, Quaternion.identity).GetComponent<ParticleSystem>();
-			this.snakeReadySystem.transform.parent = base.transform;
+			this.snakeReadySystem = Instantiate(S_PrefabManager.instance.snakeReadyPrefab, transform.position, Quaternion.identity).GetComponent<ParticleSystem>();
+			this.snakeReadySystem.transform.parent = transform;
 			this.timer = 10f;
 			if (this.mainPlayer)
 			{
@@ -377,8 +375,8 @@ public class S_PlayerController : MonoBehaviour
 		}
 		if (this.spirit == AnimalSpirit.Turtle)
 		{
-			this.turtleShield = UnityEngine.Object.Instantiate<GameObject>(S_PrefabManager.instance.turtleShieldPrefab, base.transform.position, Quaternion.identity).GetComponent<S_TurtleShield>();
-			this.turtleShield.transform.SetParent(base.transform);
+			this.turtleShield = Instantiate(S_PrefabManager.instance.turtleShieldPrefab, transform.position, Quaternion.identity).GetComponent<S_TurtleShield>();
+			this.turtleShield.transform.SetParent(transform);
 			this.timer = 15f;
 			if (this.mainPlayer)
 			{
@@ -394,8 +392,8 @@ public class S_PlayerController : MonoBehaviour
 				this.tr = this.eagleEffectsHolder.GetChild(0).GetComponent<TrailRenderer>();
 				this.ps = this.eagleEffectsHolder.GetChild(1).GetComponent<ParticleSystem>();
 				this.tr.time = 0f;
-				ParticleSystem.EmissionModule emission3 = this.ps.emission;
-				emission3.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+				ParticleSystem.EmissionModule emission = this.ps.emission;
+				emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
 				this.eagleEffectsHolder.GetChild(2).localScale = Vector3.zero;
 				if (this.mainPlayer)
 				{
@@ -404,10 +402,9 @@ public class S_PlayerController : MonoBehaviour
 				this.turnCounter = 0f;
 				this.timer = 1000f;
 				this.effectShown = false;
-				ParticleSystem particleSystem = this.ps;
 				this.stats.topSpeed *= 1.05f * this.stats.rechargeRate;
 				this.stats.steering *= 1.05f * this.stats.rechargeRate;
-				this.eagleParticleMain = particleSystem.main;
+				this.eagleParticleMain = this.ps.main;
 				this.eagleIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 4).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
 				this.RefreshEquippedItems();
 				return;
@@ -419,8 +416,8 @@ public class S_PlayerController : MonoBehaviour
 				this.tr = this.wolfEffectsHolder.GetChild(0).GetComponent<TrailRenderer>();
 				this.ps = this.wolfEffectsHolder.GetChild(1).GetComponent<ParticleSystem>();
 				this.tr.time = 0f;
-				ParticleSystem.EmissionModule emission4 = this.ps.emission;
-				emission4.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+				ParticleSystem.EmissionModule emission = this.ps.emission;
+				emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
 				this.wolfEffectsHolder.GetChild(2).GetChild(0).gameObject.SetActive(false);
 				this.wolfEffectsHolder.GetChild(2).GetChild(1).gameObject.SetActive(false);
 				this.wolfEffectsHolder.GetChild(2).GetChild(2).gameObject.SetActive(false);
@@ -456,8 +453,8 @@ public class S_PlayerController : MonoBehaviour
 					this.tr = this.bullEffectsHolder.GetChild(0).GetComponent<TrailRenderer>();
 					this.ps = this.bullEffectsHolder.GetChild(1).GetComponent<ParticleSystem>();
 					this.tr.time = 0f;
-					ParticleSystem.EmissionModule emission5 = this.ps.emission;
-					emission5.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+					ParticleSystem.EmissionModule emission = this.ps.emission;
+					emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
 					this.bullEffectsHolder.GetChild(2).localScale = Vector3.zero;
 					if (this.mainPlayer)
 					{
@@ -534,10 +531,10 @@ public class S_PlayerController : MonoBehaviour
 		if (stacks <= this.bearMaxStacks)
 		{
 			this.AddMaxHP(this.startingHP * this.bearIncrement * this.rechargeRate);
-			this.tr.time = (float)stacks / (float)this.bearMaxStacks * 2f;
+			this.tr.time = (float)stacks / this.bearMaxStacks * 2f;
 			ParticleSystem.EmissionModule emission = this.ps.emission;
-			emission.rateOverTime = new ParticleSystem.MinMaxCurve((float)Mathf.Clamp(stacks * 2, 0, 70));
-			this.bearEffectsHolder.GetChild(2).localScale = Vector3.one * Mathf.Clamp01((float)stacks / (float)this.bearMaxStacks);
+			emission.rateOverTime = new ParticleSystem.MinMaxCurve(Mathf.Clamp(stacks * 2, 0, 70));
+			this.bearEffectsHolder.GetChild(2).localScale = Vector3.one * Mathf.Clamp01((float)stacks / this.bearMaxStacks);
 			if (stacks == this.bearMaxStacks)
 			{
 				this.bearEffectsHolder.GetChild(3).GetComponent<ParticleSystem>().Emit(10);
@@ -551,7 +548,7 @@ public class S_PlayerController : MonoBehaviour
 			}
 			if (this.mainPlayer)
 			{
-				S_GUIManager.instance.UpdateIngameEPBar(Mathf.Clamp01((float)stacks / (float)this.bearMaxStacks));
+				S_GUIManager.instance.UpdateIngameEPBar(Mathf.Clamp01((float)stacks / this.bearMaxStacks));
 				return;
 			}
 		}
@@ -585,16 +582,16 @@ public class S_PlayerController : MonoBehaviour
 			}
 			if (this.dashTimer <= 0f)
 			{
-				Collider[] array = Physics.OverlapSphere(base.transform.position, 10f, this.enemiesMask);
-				if (array.Length > 0)
+				Collider[] colliders = Physics.OverlapSphere(transform.position, 10f, this.enemiesMask);
+				if (colliders.Length > 0)
 				{
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < colliders.Length; i++)
 					{
-						if (array[i].GetComponent<S_EnemyScriptCar>().Alive)
+						if (colliders[i].GetComponent<S_EnemyScriptCar>().Alive)
 						{
 							this.timer = 0f;
-							S_Projectile component = UnityEngine.Object.Instantiate<GameObject>(S_PrefabManager.instance.snakeProjectile, base.transform.position, Quaternion.identity).GetComponent<S_Projectile>();
-							component.SetTarget(array[i].GetComponent<S_EnemyScriptCar>());
+							S_Projectile projectile = Instantiate(S_PrefabManager.instance.snakeProjectile, transform.position, Quaternion.identity).GetComponent<S_Projectile>();
+							projectile.SetTarget(colliders[i].GetComponent<S_EnemyScriptCar>());
 							return;
 						}
 					}
@@ -606,8 +603,8 @@ public class S_PlayerController : MonoBehaviour
 		{
 			if (this.effectShown)
 			{
-				ParticleSystem.EmissionModule emission2 = this.snakeReadySystem.emission;
-				emission2.rateOverTime = 0f;
+				ParticleSystem.EmissionModule emission = this.snakeReadySystem.emission;
+				emission.rateOverTime = 0f;
 				this.effectShown = false;
 				if (this.mainPlayer)
 				{
@@ -660,14 +657,14 @@ public class S_PlayerController : MonoBehaviour
 		if (!S_GameHandler.instance.Ingame)
 		{
 			this.turnCounter = 0f;
-			this.lastOrientation = base.transform.rotation.eulerAngles.y;
+			this.lastOrientation = transform.rotation.eulerAngles.y;
 		}
-		float num = Mathf.DeltaAngle(base.transform.rotation.eulerAngles.y, this.lastOrientation);
-		this.lastOrientation = base.transform.rotation.eulerAngles.y;
-		this.turnCounter += num;
+		float turn = Mathf.DeltaAngle(transform.rotation.eulerAngles.y, this.lastOrientation);
+		this.lastOrientation = transform.rotation.eulerAngles.y;
+		this.turnCounter += turn;
 		if (Mathf.Abs(this.turnCounter) >= 720f)
 		{
-			time = (this.timer = 0f);
+			time = this.timer = 0f;
 			this.turnCounter = 0f;
 			this.RestoreHP(this.maxHitPoints * this.eagleIncrement * this.rechargeRate);
 		}
@@ -681,7 +678,7 @@ public class S_PlayerController : MonoBehaviour
 				{
 					S_GUIManager.instance.ActivateFire();
 				}
-				this.maxSpeedMultiplier = (this.steeringMultiplier = 1.3f);
+				this.maxSpeedMultiplier = this.steeringMultiplier = 1.3f;
 				this.tr.time = 1f;
 				ParticleSystem.EmissionModule emission = this.ps.emission;
 				emission.rateOverTime = 5f;
@@ -691,7 +688,7 @@ public class S_PlayerController : MonoBehaviour
 			{
 				S_GUIManager.instance.UpdateIngameEPBar((this.eagleIncrement * 100f - time) / this.eagleIncrement / 100f);
 			}
-			this.eagleParticleMain.startRotation = 0.017453292f * base.transform.rotation.eulerAngles.y;
+			this.eagleParticleMain.startRotation = Mathf.Deg2Rad * transform.rotation.eulerAngles.y;
 			return;
 		}
 		if (this.effectShown)
@@ -700,10 +697,10 @@ public class S_PlayerController : MonoBehaviour
 			{
 				S_GUIManager.instance.DeactivateFire();
 			}
-			this.maxSpeedMultiplier = (this.steeringMultiplier = 1f);
+			this.maxSpeedMultiplier = this.steeringMultiplier = 1f;
 			this.tr.time = 0f;
-			ParticleSystem.EmissionModule emission2 = this.ps.emission;
-			emission2.rateOverTime = 0f;
+			ParticleSystem.EmissionModule emission = this.ps.emission;
+			emission.rateOverTime = 0f;
 			this.eagleEffectsHolder.GetChild(2).localScale = Vector3.zero;
 			if (this.mainPlayer)
 			{
@@ -741,9 +738,9 @@ public class S_PlayerController : MonoBehaviour
 				}
 				S_GUIManager.instance.PlaySoundPowerup();
 				this.wolfEffectsHolder.GetChild(3).GetComponent<ParticleSystem>().Emit(3);
-				this.tr.time = (float)this.hungerStacks * 0.5f;
+				this.tr.time = this.hungerStacks * 0.5f;
 				ParticleSystem.EmissionModule emission = this.ps.emission;
-				emission.rateOverTime = new ParticleSystem.MinMaxCurve((float)(this.hungerStacks * 3));
+				emission.rateOverTime = new ParticleSystem.MinMaxCurve(this.hungerStacks * 3);
 				for (int i = 0; i < 3; i++)
 				{
 					if (i < this.hungerStacks)
@@ -883,15 +880,15 @@ public class S_PlayerController : MonoBehaviour
 		{
 			this.timer = 0f;
 			this.horseEffect.Play();
-			Collider[] array = Physics.OverlapSphere(base.transform.position, 4f, this.enemiesMask);
-			if (array.Length > 0)
+			Collider[] colliders = Physics.OverlapSphere(transform.position, 4f, this.enemiesMask);
+			if (colliders.Length > 0)
 			{
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < colliders.Length; i++)
 				{
-					S_EnemyScriptCar component = array[i].GetComponent<S_EnemyScriptCar>();
-					if (component.Alive)
+					S_EnemyScriptCar enemy = colliders[i].GetComponent<S_EnemyScriptCar>();
+					if (enemy.Alive)
 					{
-						component.Damage();
+						enemy.Damage();
 						this.RestoreHP(this.maxHitPoints * this.horseIncrement * this.stats.rechargeRate);
 					}
 				}
@@ -905,8 +902,7 @@ public class S_PlayerController : MonoBehaviour
 		{
 			return;
 		}
-		float num = 1f;
-		float magnitude = this.rig.velocity.magnitude;
+		float speed = this.rig.velocity.magnitude;
 		if (S_GameHandler.instance.Ingame)
 		{
 			if (!this.isBot && !S_GameHandler.instance.IsArena)
@@ -915,12 +911,12 @@ public class S_PlayerController : MonoBehaviour
 				{
 					for (int i = 0; i < Input.touchCount; i++)
 					{
-						if (Input.GetTouch(i).position.x > (float)(Screen.width / 2))
+						if (Input.GetTouch(i).position.x > Screen.width / 2)
 						{
 							this.rig.angularDrag = 2f;
 							this.SteerRight(1f);
 						}
-						else if (Input.GetTouch(i).position.x < (float)(Screen.width / 2))
+						else if (Input.GetTouch(i).position.x < Screen.width / 2)
 						{
 							this.rig.angularDrag = 2f;
 							this.SteerLeft(1f);
@@ -928,12 +924,12 @@ public class S_PlayerController : MonoBehaviour
 					}
 					if (Input.touchCount <= 0)
 					{
-						if (Input.GetKey(KeyCode.D) || (Input.GetMouseButton(0) && Input.mousePosition.x > (float)(Screen.width / 2)))
+						if (Input.GetKey(KeyCode.D) || (Input.GetMouseButton(0) && Input.mousePosition.x > Screen.width / 2))
 						{
 							this.rig.angularDrag = 2f;
 							this.SteerRight(1f);
 						}
-						else if (Input.GetKey(KeyCode.A) || (Input.GetMouseButton(0) && Input.mousePosition.x < (float)(Screen.width / 2)))
+						else if (Input.GetKey(KeyCode.A) || (Input.GetMouseButton(0) && Input.mousePosition.x < Screen.width / 2))
 						{
 							this.rig.angularDrag = 2f;
 							this.SteerLeft(1f);
@@ -954,15 +950,15 @@ public class S_PlayerController : MonoBehaviour
 						{
 							this.rig.angularDrag = 2f;
 							this.desiredMovePosition = raycastHit.point;
-							Vector3 normalized = (this.desiredMovePosition - base.transform.position).normalized;
-							float num2 = Vector3.SignedAngle(normalized, base.transform.forward, Vector3.up);
-							if (num2 < 0f)
+							Vector3 direction = (this.desiredMovePosition - transform.position).normalized;
+							float angle = Vector3.SignedAngle(direction, transform.forward, Vector3.up);
+							if (angle < 0f)
 							{
-								this.SteerRight(Mathf.Clamp01(Mathf.Abs(num2) / 45f));
+								this.SteerRight(Mathf.Clamp01(Mathf.Abs(angle) / 45f));
 							}
 							else
 							{
-								this.SteerLeft(Mathf.Clamp01(Mathf.Abs(num2) / 45f));
+								this.SteerLeft(Mathf.Clamp01(Mathf.Abs(angle) / 45f));
 							}
 						}
 					}
@@ -976,29 +972,29 @@ public class S_PlayerController : MonoBehaviour
 			{
 				if (!this.isBot)
 				{
-					RaycastHit raycastHit2;
-					Ray ray2 = Camera.main.ScreenPointToRay(Input.mousePosition);
-					if (Input.GetMouseButton(0) && Physics.Raycast(ray2.origin, ray2.direction * 300f, out raycastHit2))
+					RaycastHit raycastHit;
+					Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+					if (Input.GetMouseButton(0) && Physics.Raycast(ray.origin, ray.direction * 300f, out raycastHit))
 					{
-						this.desiredMovePosition = raycastHit2.point;
+						this.desiredMovePosition = raycastHit.point;
 					}
 				}
 				this.rig.angularDrag = 2f;
 				if (this.desiredPath != null && this.desiredPath.corners.Length >= 2)
 				{
-					Vector3 normalized2 = (this.desiredPath.corners[1] - base.transform.position).normalized;
-					float num3 = Vector3.SignedAngle(normalized2, base.transform.forward, Vector3.up);
+					Vector3 direction = (this.desiredPath.corners[1] - transform.position).normalized;
+					float angle = Vector3.SignedAngle(direction, transform.forward, Vector3.up);
 					if (!this.isBot)
 					{
-						MonoBehaviour.print(num3);
+						print(angle);
 					}
-					if (num3 < 0f)
+					if (angle < 0f)
 					{
-						this.SteerRight(Mathf.Clamp01(Mathf.Abs(num3) / 30f));
+						this.SteerRight(Mathf.Clamp01(Mathf.Abs(angle) / 30f));
 					}
 					else
 					{
-						this.SteerLeft(Mathf.Clamp01(Mathf.Abs(num3) / 30f));
+						this.SteerLeft(Mathf.Clamp01(Mathf.Abs(angle) / 30f));
 					}
 				}
 			}
@@ -1040,14 +1036,14 @@ public class S_PlayerController : MonoBehaviour
 		{
 			if (!S_GameHandler.instance.IsArena)
 			{
-				Vector3 vector = Vector3.ProjectOnPlane(base.transform.forward, Vector3.up);
-				Vector3 vector2 = Vector3.ProjectOnPlane(S_GameHandler.instance.transform.position + new Vector3(0f, 0f, (base.transform.position - S_GameHandler.instance.transform.position).z + 50f) - base.transform.position, Vector3.up);
-				float num4 = Mathf.Acos(Vector3.Dot(vector, vector2) / (vector.magnitude * vector2.magnitude));
-				float num5 = Vector3.Cross(vector, vector2).y;
-				float num6 = ((num5 > 0f) ? num4 : (-num4)) * 180f / 3.1415927f;
-				if (!float.IsNaN(num6))
+				Vector3 forward = Vector3.ProjectOnPlane(transform.forward, Vector3.up);
+				Vector3 destination = Vector3.ProjectOnPlane(S_GameHandler.instance.transform.position + new Vector3(0f, 0f, (transform.position - S_GameHandler.instance.transform.position).z + 50f) - transform.position, Vector3.up);
+				float theta = Mathf.Acos(Vector3.Dot(forward, destination) / (forward.magnitude * destination.magnitude));
+				float crossY = Vector3.Cross(forward, destination).y;
+				float angle = ((crossY > 0f) ? theta : (-theta)) * 180f / Mathf.PI;
+				if (!float.IsNaN(angle))
 				{
-					this.rig.AddTorque(new Vector3(0f, num6, 0f));
+					this.rig.AddTorque(new Vector3(0f, angle, 0f));
 				}
 			}
 			if (this.spirit == AnimalSpirit.Fox)
@@ -1061,11 +1057,11 @@ public class S_PlayerController : MonoBehaviour
 		}
 		if (!this.waitingForBattle)
 		{
-			this.currentSpeed = Mathf.Min(Mathf.Max(magnitude, 1f), this.currentSpeed);
+			this.currentSpeed = Mathf.Min(Mathf.Max(speed, 1f), this.currentSpeed);
 			this.currentSpeed = Mathf.Lerp(this.currentSpeed, this.acceleration, Time.fixedDeltaTime);
-			float num7 = Mathf.Max(this.maxSpeed * this.maxSpeedMultiplier - magnitude, 0f) / (this.maxSpeed * this.maxSpeedMultiplier);
-			num7 = num7 * num7 * (this.maxSpeed * this.maxSpeedMultiplier);
-			Vector3 force = num * base.transform.forward * num7 * this.currentSpeed;
+			float accelSpeed = Mathf.Max(this.maxSpeed * this.maxSpeedMultiplier - speed, 0f) / (this.maxSpeed * this.maxSpeedMultiplier);
+			accelSpeed = accelSpeed * accelSpeed * (this.maxSpeed * this.maxSpeedMultiplier);
+			Vector3 force = transform.forward * accelSpeed * this.currentSpeed;
 			this.rig.AddForce(force);
 		}
 	}
@@ -1090,7 +1086,7 @@ public class S_PlayerController : MonoBehaviour
 				if (this.velocityNullTimer > this.velocityTimeTreshold)
 				{
 					this.velocityNullTimer = 0f;
-					this.rig.AddForce((base.transform.forward + (float)UnityEngine.Random.Range(-1, 2) * base.transform.right) * -1000f);
+					this.rig.AddForce((transform.forward + UnityEngine.Random.Range(-1, 2) * transform.right) * -1000f);
 				}
 			}
 			else
@@ -1196,11 +1192,11 @@ public class S_PlayerController : MonoBehaviour
 				S_GUIManager.instance.HideTutorial2();
 				DataManager.player.CrashedForFirstTime = true;
 				S_GUIManager.instance.AnimateDrive();
-				string eventName = "tutorial_complete";
-				Dictionary<string, object> dictionary = new Dictionary<string, object>();
-				dictionary.Add("time", Time.time);
-				dictionary.Add("app_version", DataManager.instance.AppVersion);
-				Analytics.CustomEvent(eventName, dictionary);
+				Analytics.CustomEvent("tutorial_complete", new Dictionary<string, object>
+				{
+					{ "time", Time.time },
+					{ "app_version", DataManager.instance.AppVersion }
+				});
 				DataManager.Save();
 			}
 			this.dashCooldownTimer = this.dashCooldown / Mathf.Max(this.stats.rechargeRate, 1f);
@@ -1212,7 +1208,7 @@ public class S_PlayerController : MonoBehaviour
 			S_GUIManager.instance.PlaySoundDash();
 			if (this.spirit != AnimalSpirit.Deer)
 			{
-				this.rig.AddForce(base.transform.forward * 2500f);
+				this.rig.AddForce(transform.forward * 2500f);
 				this.dashTimer += 0.5f;
 				this.TurnDashParticles(true);
 				if (this.boarReady)
@@ -1239,17 +1235,17 @@ public class S_PlayerController : MonoBehaviour
 					S_GUIManager.instance.DeactivateFire();
 				}
 				this.deerReadyEffect.Stop();
-				Collider[] array = Physics.OverlapSphere(base.transform.position, 15f, this.enemiesMask);
-				if (array.Length > 0)
+				Collider[] colliders = Physics.OverlapSphere(transform.position, 15f, this.enemiesMask);
+				if (colliders.Length > 0)
 				{
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < colliders.Length; i++)
 					{
-						S_EnemyScriptCar component = array[i].GetComponent<S_EnemyScriptCar>();
-						if (component.Alive)
+						S_EnemyScriptCar enemy = colliders[i].GetComponent<S_EnemyScriptCar>();
+						if (enemy.Alive)
 						{
-							component.Damage();
+							enemy.Damage();
 							this.RestoreHP(this.deerIncrement * this.maxHitPoints * this.rechargeRate);
-							S_GameHandler.instance.ShowDeerExplosion(component.transform.position);
+							S_GameHandler.instance.ShowDeerExplosion(enemy.transform.position);
 						}
 					}
 				}
@@ -1312,16 +1308,16 @@ public class S_PlayerController : MonoBehaviour
 				{
 					S_GUIManager.instance.DeactivateFire();
 				}
-				Collider[] array = Physics.OverlapSphere(base.transform.position, 10f, this.enemiesMask);
-				if (array.Length > 0)
+				Collider[] colliders = Physics.OverlapSphere(transform.position, 10f, this.enemiesMask);
+				if (colliders.Length > 0)
 				{
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < colliders.Length; i++)
 					{
-						S_EnemyScriptCar component = array[i].GetComponent<S_EnemyScriptCar>();
-						if (component.Alive)
+						S_EnemyScriptCar enemy = colliders[i].GetComponent<S_EnemyScriptCar>();
+						if (enemy.Alive)
 						{
-							component.Damage();
-							component.GetComponent<Rigidbody>().AddForce((component.transform.position - base.transform.position).normalized * 500f);
+							enemy.Damage();
+							enemy.GetComponent<Rigidbody>().AddForce((enemy.transform.position - transform.position).normalized * 500f);
 						}
 					}
 				}
@@ -1337,9 +1333,9 @@ public class S_PlayerController : MonoBehaviour
 					{
 						S_GUIManager.instance.DeactivateFire();
 					}
-					this.tr.time = (float)this.hungerStacks * 0.5f;
+					this.tr.time = this.hungerStacks * 0.5f;
 					ParticleSystem.EmissionModule emission = this.ps.emission;
-					emission.rateOverTime = new ParticleSystem.MinMaxCurve((float)(this.hungerStacks * 3));
+					emission.rateOverTime = new ParticleSystem.MinMaxCurve(this.hungerStacks * 3);
 					for (int i = 0; i < 3; i++)
 					{
 						if (i < this.hungerStacks)
@@ -1394,27 +1390,27 @@ public class S_PlayerController : MonoBehaviour
 			this.alive = false;
 			if (DataManager.player.Effects)
 			{
-				UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate<GameObject>(S_PrefabManager.instance.explosionEffect, base.transform.position, Quaternion.Euler(new Vector3(270f, 0f, 0f))), 5f);
+				Destroy(Instantiate(S_PrefabManager.instance.explosionEffect, transform.position, Quaternion.Euler(new Vector3(270f, 0f, 0f))), 5f);
 			}
 			if (!this.isBot)
 			{
 				S_GameHandler.instance.PlayerDead();
-				S_GUIManager.instance.PlaySoundPlayerDead(base.transform);
+				S_GUIManager.instance.PlaySoundPlayerDead(transform);
 			}
 			else
 			{
 				S_GameHandler.instance.BotDead(this);
 			}
-			base.enabled = false;
-			base.GetComponent<SphereCollider>().enabled = false;
+			enabled = false;
+			GetComponent<SphereCollider>().enabled = false;
 			this.rig.constraints = RigidbodyConstraints.None;
 			this.rig.useGravity = true;
 			this.rig.angularDrag = 1f;
-			base.transform.GetChild(0).GetComponent<S_ConstantRotate>().SlowDown();
+			transform.GetChild(0).GetComponent<S_ConstantRotate>().SlowDown();
 			if (this.spirit == AnimalSpirit.Fox)
 			{
 				this.foxEffectsHolder.SetParent(null);
-				UnityEngine.Object.Destroy(this.foxEffectsHolder.gameObject, 5f);
+				Destroy(this.foxEffectsHolder.gameObject, 5f);
 				this.foxEffectsHolder.GetChild(0).gameObject.AddComponent<S_FadeOutTrail>();
 				this.foxEffectsHolder.GetChild(0).tag = "SFX";
 				ParticleSystem.EmissionModule emission = this.ps.emission;
@@ -1425,39 +1421,39 @@ public class S_PlayerController : MonoBehaviour
 			if (this.spirit == AnimalSpirit.Bear)
 			{
 				this.bearEffectsHolder.SetParent(null);
-				UnityEngine.Object.Destroy(this.bearEffectsHolder.gameObject, 5f);
+				Destroy(this.bearEffectsHolder.gameObject, 5f);
 				this.bearEffectsHolder.GetChild(0).gameObject.AddComponent<S_FadeOutTrail>();
 				this.bearEffectsHolder.GetChild(0).tag = "SFX";
-				ParticleSystem.EmissionModule emission2 = this.ps.emission;
-				emission2.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+				ParticleSystem.EmissionModule emission = this.ps.emission;
+				emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
 				this.bearEffectsHolder.GetChild(2).localScale = Vector3.zero;
 				return;
 			}
 			if (this.spirit == AnimalSpirit.Snake)
 			{
-				ParticleSystem.EmissionModule emission3 = this.snakeReadySystem.emission;
-				emission3.rateOverTime = 0f;
+				ParticleSystem.EmissionModule emission = this.snakeReadySystem.emission;
+				emission.rateOverTime = 0f;
 				return;
 			}
 			if (this.spirit == AnimalSpirit.Eagle)
 			{
 				this.eagleEffectsHolder.SetParent(null);
-				UnityEngine.Object.Destroy(this.eagleEffectsHolder.gameObject, 5f);
+				Destroy(this.eagleEffectsHolder.gameObject, 5f);
 				this.eagleEffectsHolder.GetChild(0).gameObject.AddComponent<S_FadeOutTrail>();
 				this.eagleEffectsHolder.GetChild(0).tag = "SFX";
-				ParticleSystem.EmissionModule emission4 = this.ps.emission;
-				emission4.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+				ParticleSystem.EmissionModule emission = this.ps.emission;
+				emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
 				this.eagleEffectsHolder.GetChild(2).localScale = Vector3.zero;
 				return;
 			}
 			if (this.spirit == AnimalSpirit.Wolf)
 			{
 				this.wolfEffectsHolder.SetParent(null);
-				UnityEngine.Object.Destroy(this.wolfEffectsHolder.gameObject, 5f);
+				Destroy(this.wolfEffectsHolder.gameObject, 5f);
 				this.wolfEffectsHolder.GetChild(0).gameObject.AddComponent<S_FadeOutTrail>();
 				this.wolfEffectsHolder.GetChild(0).tag = "SFX";
-				ParticleSystem.EmissionModule emission5 = this.ps.emission;
-				emission5.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+				ParticleSystem.EmissionModule emission = this.ps.emission;
+				emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
 				for (int i = 0; i < 3; i++)
 				{
 					this.wolfEffectsHolder.GetChild(2).GetChild(i).gameObject.SetActive(false);
@@ -1467,12 +1463,12 @@ public class S_PlayerController : MonoBehaviour
 			if (this.spirit == AnimalSpirit.Dragon)
 			{
 				this.dragonEffectsHolder.SetParent(null);
-				UnityEngine.Object.Destroy(this.dragonEffectsHolder.gameObject, 5f);
+				Destroy(this.dragonEffectsHolder.gameObject, 5f);
 				this.dragonEffectsHolder.GetChild(0).gameObject.AddComponent<S_FadeOutTrail>();
 				this.dragonEffectsHolder.GetChild(0).tag = "SFX";
-				ParticleSystem.EmissionModule emission6 = this.ps.emission;
-				emission6.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
-				UnityEngine.Object.Destroy(this.dragonEffectsHolder.GetChild(2).gameObject);
+				ParticleSystem.EmissionModule emission = this.ps.emission;
+				emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+				Destroy(this.dragonEffectsHolder.GetChild(2).gameObject);
 				if (this.mainPlayer)
 				{
 					S_GUIManager.instance.DeactivateFire();
@@ -1482,18 +1478,18 @@ public class S_PlayerController : MonoBehaviour
 			else if (this.spirit == AnimalSpirit.Bull)
 			{
 				this.bullEffectsHolder.SetParent(null);
-				UnityEngine.Object.Destroy(this.bullEffectsHolder.gameObject, 5f);
+				Destroy(this.bullEffectsHolder.gameObject, 5f);
 				this.bullEffectsHolder.GetChild(0).gameObject.AddComponent<S_FadeOutTrail>();
 				this.bullEffectsHolder.GetChild(0).tag = "SFX";
-				ParticleSystem.EmissionModule emission7 = this.ps.emission;
-				emission7.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
+				ParticleSystem.EmissionModule emission = this.ps.emission;
+				emission.rateOverTime = new ParticleSystem.MinMaxCurve(0f);
 				this.bullEffectsHolder.GetChild(2).localScale = Vector3.zero;
 				return;
 			}
 			else if (this.spirit == AnimalSpirit.Horse)
 			{
 				this.horseEffect.transform.SetParent(null);
-				UnityEngine.Object.Destroy(this.horseEffect.gameObject, 5f);
+				Destroy(this.horseEffect.gameObject, 5f);
 				this.horseEffect.transform.GetChild(0).gameObject.AddComponent<S_FadeOutTrail>();
 				this.horseEffect.transform.GetChild(0).tag = "SFX";
 			}
@@ -1507,16 +1503,16 @@ public class S_PlayerController : MonoBehaviour
 			if (other.transform.root.tag == "Enemy")
 			{
 				this.Damage(4f);
-				this.rig.AddForce((base.transform.position - other.transform.position).normalized * 1000f);
+				this.rig.AddForce((transform.position - other.transform.position).normalized * 1000f);
 			}
 			else
 			{
 				if (this.mainPlayer)
 				{
-					S_GUIManager.instance.PlaySoundEnemyDead(base.transform);
+					S_GUIManager.instance.PlaySoundEnemyDead(transform);
 				}
 				this.Damage(2.5f);
-				this.rig.AddForce((base.transform.position - other.transform.position + base.transform.right * (float)((UnityEngine.Random.value < 0.5f) ? 1 : -1)).normalized * 1000f);
+				this.rig.AddForce((transform.position - other.transform.position + transform.right * ((UnityEngine.Random.value < 0.5f) ? 1 : -1)).normalized * 1000f);
 			}
 			this.lastHitTimer = 0.2f;
 		}
@@ -1524,7 +1520,7 @@ public class S_PlayerController : MonoBehaviour
 
 	public void EnemyDestroyed(Transform enemyTransform)
 	{
-		if (this.spirit == AnimalSpirit.Bear && (enemyTransform.position - base.transform.position).sqrMagnitude < 400f)
+		if (this.spirit == AnimalSpirit.Bear && (enemyTransform.position - transform.position).sqrMagnitude < 400f)
 		{
 			this.UpdateBearEffect(S_GameHandler.instance.GetEnemiesDestroyed());
 		}
