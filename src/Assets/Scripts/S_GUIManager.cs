@@ -131,21 +131,21 @@ public class S_GUIManager : MonoBehaviour {
     }
 	
 	private void Start () {
-        var GameObjectArray = Resources.FindObjectsOfTypeAll(typeof(GameObject));
+        var allObjects = Resources.FindObjectsOfTypeAll(typeof(GameObject));
         //setup clicks:
-        List<GameObject> GameObjectList = new List<GameObject>();
-        foreach (var obj in GameObjectArray)
+        List<GameObject> sceneObjects = new List<GameObject>();
+        foreach (var obj in allObjects)
         {
             if (obj is GameObject)
             {
-                GameObject gameObject = (GameObject)obj;
+                GameObject candidate = (GameObject)obj;
                 
-                if(gameObject.hideFlags == HideFlags.None)
-                    GameObjectList.Add((GameObject)obj);
+                if(candidate.hideFlags == HideFlags.None)
+                    sceneObjects.Add(candidate);
             }
         }
 
-        foreach (GameObject item in GameObjectList)
+        foreach (GameObject item in sceneObjects)
         {
             if (item.GetComponent<Button>())
             {
@@ -204,7 +204,7 @@ public class S_GUIManager : MonoBehaviour {
         
         for (int i = 0; i < enemyHPBars.Length; i++)
         {
-            enemyHPBars[i].Setup(enemies[i].BotName, 1f + (float)i * 0.1f, enemies[i]);
+            enemyHPBars[i].Setup(enemies[i].BotName, 1f + i * 0.1f, enemies[i]);
         }
     }
 
@@ -888,9 +888,9 @@ public class S_GUIManager : MonoBehaviour {
         }
 
 
-        int l = S_PrefabManager.instance.GetUpgradesLen((PartType)currentGarageCameraPos);
+        int partsCount = S_PrefabManager.instance.GetUpgradesLen((PartType)currentGarageCameraPos);
 
-        for (int i = 0; i < l; i++)
+        for (int i = 0; i < partsCount; i++)
         {
             GameObject item = Instantiate(garageItemSlotImage, garageItemsList.transform.position, garageItemSlotImage.transform.rotation);
 
@@ -1053,7 +1053,7 @@ public class S_GUIManager : MonoBehaviour {
 
            
 
-            DataManager.player.EquippedItems[(int)currentGarageCameraPos] = index;
+            DataManager.player.EquippedItems[currentGarageCameraPos] = index;
 
             S_PlayerController._instance.EquipAll();
 
@@ -1129,11 +1129,11 @@ public class S_GUIManager : MonoBehaviour {
     public void OpenLootbox() {
         if (!lootboxHolder.activeSelf) {
             HideEndScreenCanvas();
-            StartCoroutine(OpenLootboxIE1());
+            StartCoroutine(EnterLootboxRoomIE());
         }else if(!lootboxRewardHolder.gameObject.activeSelf) {
-            StartCoroutine(OpenLootboxIE2());
+            StartCoroutine(UnboxIE());
         } else {
-            StartCoroutine(OpenLootboxIE3());
+            StartCoroutine(NextLootboxIE());
         }
 
     }
@@ -1170,7 +1170,7 @@ public class S_GUIManager : MonoBehaviour {
         }
     }
 
-    IEnumerator OpenLootboxIE1() {
+    IEnumerator EnterLootboxRoomIE() {
         ShowFadeCanvas();
         yield return new WaitForSeconds(1f);
 
@@ -1212,7 +1212,7 @@ public class S_GUIManager : MonoBehaviour {
         }
     }
 
-    IEnumerator OpenLootboxIE2() {
+    IEnumerator UnboxIE() {
         lootboxButtonOpen.gameObject.SetActive(false);
         lootboxHolder.GetComponent<Animator>().SetTrigger("Open");
 
@@ -1309,7 +1309,7 @@ public class S_GUIManager : MonoBehaviour {
         }
 
     }
-    IEnumerator OpenLootboxIE3() {
+    IEnumerator NextLootboxIE() {
         lootboxBottom.FadeOut();
         lootboxTop2.FadeOut();
         lootboxCanvas.FadeOut();
@@ -1358,7 +1358,7 @@ public class S_GUIManager : MonoBehaviour {
             DataManager.player.Lootboxes++;
             DataManager.player.TotalLootboxes++;
             DataManager.Save();
-            StartCoroutine(OpenLootboxIE3());
+            StartCoroutine(NextLootboxIE());
         }
         else
         {
