@@ -71,9 +71,9 @@ public class S_GameHandler : MonoBehaviour
         deerExplosions = new S_VFX[10];
         for (int i = 0; i < deerExplosions.Length; i++)
         {
-            GameObject temp= Instantiate(S_PrefabManager.instance.deerExplosionVFX, transform.position, Quaternion.identity);
-            deerExplosions[i]= temp.GetComponent<S_VFX>();
-            temp.SetActive(false);
+            GameObject explosion= Instantiate(S_PrefabManager.instance.deerExplosionVFX, transform.position, Quaternion.identity);
+            deerExplosions[i]= explosion.GetComponent<S_VFX>();
+            explosion.SetActive(false);
         }
     }
     public void DestroyObjects()
@@ -176,13 +176,13 @@ public class S_GameHandler : MonoBehaviour
             string[] botNames = S_PrefabManager.instance.GetRandomNNames(5);
             for (int i = 1; i <= 5; i++)
             {
-                GameObject cp = Instantiate(S_PrefabManager.instance.playerPrefab, spawnPoints[(randPos + i) % 6].position + Vector3.up * 1.1f, Quaternion.identity);
-                cp.transform.rotation=Quaternion.LookRotation(transform.position - spawnPoints[(randPos + i) % 6].position);
-                allBots[i-1] = cp.GetComponent<S_PlayerController>();
+                GameObject bot = Instantiate(S_PrefabManager.instance.playerPrefab, spawnPoints[(randPos + i) % 6].position + Vector3.up * 1.1f, Quaternion.identity);
+                bot.transform.rotation=Quaternion.LookRotation(transform.position - spawnPoints[(randPos + i) % 6].position);
+                allBots[i-1] = bot.GetComponent<S_PlayerController>();
                 allBots[i - 1].WaitForBattle();
                 allBots[i - 1].BotName = botNames[i - 1];
                 allPlayers.Add(allBots[i - 1]);
-                enemies.Add(cp);
+                enemies.Add(bot);
             }
             S_GUIManager.instance.SetupEnemyBars(allBots);
             for (int i = 0; i < 5; i++)
@@ -403,20 +403,19 @@ public class S_GameHandler : MonoBehaviour
 
                 if (score > (totalEnemies - 1) * 3 && spawnEnemies)
                 {
-                    float a = UnityEngine.Random.value * Mathf.PI * 2;
+                    float angle = UnityEngine.Random.value * Mathf.PI * 2;
                     int index = Mathf.Clamp(UnityEngine.Random.Range(0, S_PrefabManager.instance.enemies.Length), 0, totalEnemies / 3);
 
-                    GameObject S_enemy = Instantiate(S_PrefabManager.instance.enemies[index], player.transform.position + new Vector3(50 * Mathf.Sin(a), index * 0.24f, 50 * Mathf.Cos(a)), Quaternion.identity);
+                    GameObject enemy = Instantiate(S_PrefabManager.instance.enemies[index], player.transform.position + new Vector3(50 * Mathf.Sin(angle), index * 0.24f, 50 * Mathf.Cos(angle)), Quaternion.identity);
 
-                    S_enemy.GetComponent<S_EnemyScriptCar>().Target=player.transform;
+                    enemy.GetComponent<S_EnemyScriptCar>().Target=player.transform;
 
                     totalEnemies++;
 
-                    enemies.Add(S_enemy);
+                    enemies.Add(enemy);
 
                     int colorIndex = UnityEngine.Random.Range(0, possibleMaterialColors.Length);
-                    S_enemy.transform.GetChild(0).GetComponent<TrailRenderer>().material = possibleMaterialColors[colorIndex];
-                    Material[] colorsMat = S_enemy.transform.GetChild(1).GetComponent<MeshRenderer>().materials;
+                    enemy.transform.GetChild(0).GetComponent<TrailRenderer>().material = possibleMaterialColors[colorIndex];
                 }
 
                 //update labels
@@ -454,7 +453,7 @@ public class S_GameHandler : MonoBehaviour
         }
     }
 
-    public int EnvelopClamp(int value)
+    public int WrapToWorldSize(int value)
     {
         if (value < 0)
         {
