@@ -65,7 +65,7 @@ public class DataManager : MonoBehaviour {
             instance = this;
             if (firstLoad)
             {
-                float aspectRatio = (float)Screen.width / (float)Screen.height;
+                float aspectRatio = (float)Screen.width / Screen.height;
                 if(Screen.width > 720 || Screen.height > 1280)
                     Screen.SetResolution(Mathf.RoundToInt(1280 * aspectRatio), 1280, true);
                 Application.targetFrameRate = 60;
@@ -427,16 +427,12 @@ public class DataManager : MonoBehaviour {
     {
         if (player.BladesUpgrades[1])
         {
-            int[] returnVal = new int[2];
-            int[] parts = S_PrefabManager.instance.GetRandomPart();
-            returnVal[0] = parts[0];
-            returnVal[1] = parts[1];
-            return returnVal;
+            return S_PrefabManager.instance.GetRandomPart();
         }
         else
         {
             int[] returnVal = new int[2];
-            returnVal[0] = 1;
+            returnVal[0] = (int)PartType.Blade;
             returnVal[1] = 1;
             return returnVal;
         }

@@ -18,7 +18,7 @@ public class S_FPS : MonoBehaviour
         if (Time.timeScale > 0)
         {
             fpss[count++] = 1f / Time.deltaTime;
-            if (count == 10)
+            if (count == fpss.Length)
                 count = 0;
 
             average = 0;
@@ -27,7 +27,7 @@ public class S_FPS : MonoBehaviour
                 average += fpss[i];
             }
 
-            average /= 10;
+            average /= fpss.Length;
 
             text.text = Screen.width + "x" + Screen.height + "FPS: " + Mathf.FloorToInt(average);
         }
