@@ -342,7 +342,7 @@ public class GarageTests : GameTest
             Assert.True(DataManager.instance.UnlockUpgrade(type, 2));
             Assert.False(DataManager.instance.UnlockUpgrade(type, 2));
             Assert.True(DataManager.instance.HasItem(type, 2));
-            Assert.True(DataManager.player.GetUpgades(type)[2]);
+            Assert.True(DataManager.player.GetUpgrades(type)[2]);
         }
     }
 
@@ -355,7 +355,7 @@ public class GarageTests : GameTest
         Assert.Contains("[Bottom]\n  [Blade]\n  [Top]\n  [Animal]\n", Screen);
         DataManager.Load();
         foreach (PartType type in Enum.GetValues<PartType>())
-            Assert.All(DataManager.player.GetUpgades(type), Assert.True);
+            Assert.All(DataManager.player.GetUpgrades(type), Assert.True);
     }
 
     [Fact]

@@ -209,7 +209,7 @@ public class PlayerData
         set { collectdata = value; }
     }
 
-    public bool[] GetUpgades(PartType type)
+    public bool[] GetUpgrades(PartType type)
     {
         switch (type)
         {
