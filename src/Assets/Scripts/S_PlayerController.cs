@@ -358,7 +358,7 @@ public class S_PlayerController : MonoBehaviour
 			{
 				S_GUIManager.instance.UpdateIngameEPBar(0f);
 			}
-			this.bearIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 1).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
+			this.bearIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, (int)AnimalSpirit.Bear).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
 			return;
 		}
 		if (this.spirit == AnimalSpirit.Snake)
@@ -405,7 +405,7 @@ public class S_PlayerController : MonoBehaviour
 				this.stats.topSpeed *= 1.05f * this.stats.rechargeRate;
 				this.stats.steering *= 1.05f * this.stats.rechargeRate;
 				this.eagleParticleMain = this.ps.main;
-				this.eagleIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 4).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
+				this.eagleIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, (int)AnimalSpirit.Eagle).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
 				this.RefreshEquippedItems();
 				return;
 			}
@@ -435,7 +435,7 @@ public class S_PlayerController : MonoBehaviour
 					this.tr = this.dragonEffectsHolder.GetChild(0).GetComponent<TrailRenderer>();
 					this.ps = this.dragonEffectsHolder.GetChild(1).GetComponent<ParticleSystem>();
 					this.tr.time = this.rechargeRate;
-					this.dragonIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 6).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
+					this.dragonIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, (int)AnimalSpirit.Dragon).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
 					return;
 				}
 				if (this.spirit == AnimalSpirit.Boar)
@@ -460,14 +460,14 @@ public class S_PlayerController : MonoBehaviour
 					{
 						S_GUIManager.instance.UpdateIngameEPBar(0f);
 					}
-					this.bullIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 8).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
+					this.bullIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, (int)AnimalSpirit.Bull).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
 					return;
 				}
 				if (this.spirit == AnimalSpirit.Deer)
 				{
 					this.deerEffectsHolder.gameObject.SetActive(true);
 					this.tr = this.deerEffectsHolder.GetChild(0).GetComponent<TrailRenderer>();
-					this.deerIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 9).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
+					this.deerIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, (int)AnimalSpirit.Deer).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
 					this.dashCooldown += 2f;
 					if (this.mainPlayer)
 					{
@@ -481,8 +481,8 @@ public class S_PlayerController : MonoBehaviour
 				{
 					this.horseEffect.gameObject.SetActive(true);
 					this.tr = this.horseEffect.transform.GetChild(0).GetComponent<TrailRenderer>();
-					this.horseIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 10).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
-					this.horseDashedCD = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, 10).GetComponent<S_ItemStats>().shortItemDescription2, CultureInfo.InvariantCulture);
+					this.horseIncrement = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, (int)AnimalSpirit.Horse).GetComponent<S_ItemStats>().shortItemDescription, CultureInfo.InvariantCulture) / 100f;
+					this.horseDashedCD = float.Parse(S_PrefabManager.instance.GetPart(PartType.Animal, (int)AnimalSpirit.Horse).GetComponent<S_ItemStats>().shortItemDescription2, CultureInfo.InvariantCulture);
 				}
 			}
 		}
